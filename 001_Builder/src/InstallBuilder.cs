@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using ZENVAREL.Factory;
 using ZENVAREL.Persistence;
-using ML = ZENVAREL.Project.Ferret;
 using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Deployment.Compression;
 using Microsoft.Deployment.Compression.Cab;

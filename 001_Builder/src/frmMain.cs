@@ -420,7 +420,7 @@ namespace Builder
 
                 Logger.Info($"Loaded license. Id = {m_License.LicenseId}, maintenance expires = {m_License.MaintenanceExpires}, license expires = {(m_License.DoesLicenseExpire ? m_License.LicenseExpires.ToString() : @"never")}. ");
             }
-            catch (LicenseException Error)
+            catch (LicenseFaultException Error)
             {
                 // License load failed
                 m_License = null;

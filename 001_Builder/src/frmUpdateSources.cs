@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Builder.Storage;
+using ZENVAREL.Update;
+
+namespace Builder
+{
+    /// <summary>
+    /// Lists the licence's installer packages with their installed and available versions, and
+    /// installs or updates the chosen one.
+    /// </summary>
+    public class frmUpdateSources : Form
+    {
+        readonly List<InstallerStub> m_Installers;
+        readonly BuilderLicense m_License;
+        readonly ListView lvPackages;
+        readonly Button bttnInstall;
+        readonly Label lblStatus;
+
+        public frmUpdateSources(List<InstallerStub> Installers, BuilderLicense License)
+        {
+            m_Installers = Installers;
+            m_License = License;
+
+            Text = "Update Packages";
+            ClientSize = new Size(520, 260);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterParent;
+            MaximizeBox = false;
+            MinimizeBox = false;
+
+            lvPackages = new ListView { Name = "lvPackages", View = View.Details, FullRowSelect = true, MultiSelect = false, HideSelection = false, Location = new Point(12, 12), Size = new Size(496, 170) };
+            lvPackages.Columns.Add("Package", 250);
+            lvPackages.Columns.Add("Installed", 110);
+            lvPackages.Columns.Add("Available", 110);
+            lvPackages.SelectedIndexChanged += (sender, e) => UpdateButtons();
+            lblStatus = new Label { Name = "lblStatus", Location = new Point(12, 190), Size = new Size(496, 20), Text = "Checking for packages..." };
+            bttnInstall = new Button { Name = "bttnInstall", Text = "Install / Update", Location = new Point(314, 220), Size = new Size(100, 28), Enabled = false };
+            bttnInstall.Click += bttnInstall_Click;
+            var bttnClose = new Button { Text = "Close", Location = new Point(420, 220), Size = new Size(88, 28), DialogResult = DialogResult.Cancel };
+            Controls.AddRange(new Control[] { lvPackages, lblStatus, bttnInstall, bttnClose });
+            CancelButton = bttnClose;
+
+            ShowPackages();
+            Shown += frmUpdateSources_Shown;
+        }
+
+        async void frmUpdateSources_Shown(object sender, EventArgs e)
+        {
+            await CheckForUpdates();
+        }
+
+        internal async Task CheckForUpdates()
+        {
+            foreach (InstallerStub Stub in m_Installers)
+            {
+                Stub.UpdateInfo = await new ApplicationUpdateEngine(Stub.Tag, Stub.InstalledVersion, null, m_License).CheckForUpdates();
+            }
+            lblStatus.Text = m_Installers.Any(x => x.UpdateInfo == null) ? "Couldn't reach the update server for every package." : "Checked for packages.";
+            ShowPackages();
+        }
+
+        void ShowPackages()
+        {
+            int nSelected = lvPackages.SelectedIndices.Count > 0 ? lvPackages.SelectedIndices[0] : 0;
+            lvPackages.Items.Clear();
+            foreach (InstallerStub Stub in m_Installers)
+            {
+                lvPackages.Items.Add(new ListViewItem(new[]
+                {
+                    Stub.Description,
+                    Stub.Installed ? Stub.InstalledVersion?.ToString() ?? "yes" : "no",
+                    Stub.UpdateInfo?.AvailableVersion.ToString() ?? "unknown"
+                }) { Tag = Stub });
+            }
+            if (nSelected < lvPackages.Items.Count)
+                lvPackages.Items[nSelected].Selected = true;
+            UpdateButtons();
+        }
+
+        void UpdateButtons()
+        {
+            InstallerStub Stub = lvPackages.SelectedItems.Count > 0 ? lvPackages.SelectedItems[0].Tag as InstallerStub : null;
+            bttnInstall.Enabled = Stub != null && Stub.UpdateAvailable;
+        }
+
+        async void bttnInstall_Click(object sender, EventArgs e)
+        {
+            var Stub = (InstallerStub)lvPackages.SelectedItems[0].Tag;
+            bttnInstall.Enabled = false;
+            lblStatus.Text = "Installing " + Stub.Description + "...";
+            lblStatus.Text = await Install(Stub);
+            ShowPackages();
+        }
+
+        /// <summary>
+        /// Downloads the package's newest version to where the builder finds it, keeping the version
+        /// beside it.
+        /// </summary>
+        internal static async Task<string> Install(InstallerStub Stub)
+        {
+            try
+            {
+                string strDownloadPath = Stub.InstalledPath + ".download";
+                await Stub.UpdateInfo.DownloadTo(strDownloadPath);
+                File.Copy(strDownloadPath, Stub.InstalledPath, true);
+                File.Delete(strDownloadPath);
+                File.WriteAllText(Stub.VersionPath, Stub.UpdateInfo.AvailableVersion.ToString());
+                return "Installed " + Stub.Description + " " + Stub.UpdateInfo.AvailableVersion + ".";
+            }
+            catch (Exception Error) when (Error is HttpRequestException || Error is IOException || Error is UnauthorizedAccessException)
+            {
+                return "Couldn't install " + Stub.Description + ": " + Error.Message;
+            }
+        }
+    }
+}
