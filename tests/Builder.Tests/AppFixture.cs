@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Builder.Tests
+{
+    [CollectionDefinition(Name)]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+        public const string Name = "Builder";
+    }
+
+    /// <summary>
+    /// Runs the program as Program.Main starts it, on its own UI thread, with a home folder of its
+    /// own, and the server stand-in on the port the tests' App.config names.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        public const int ServerPort = 8766;
+        readonly Thread m_UIThread;
+
+        public AppFixture()
+        {
+            Home = Path.Combine(Path.GetTempPath(), "builder-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Home);
+            Environment.SetEnvironmentVariable("HOME", Home);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Home, "data"));
+            ServerData = Path.Combine(Home, "server");
+            Directory.CreateDirectory(ServerData);
+
+            m_UIThread = new Thread(() => typeof(frmMain).Assembly.EntryPoint.Invoke(null, null));
+            m_UIThread.SetApartmentState(ApartmentState.STA);
+            m_UIThread.IsBackground = true;
+            m_UIThread.Start();
+            MainForm = (frmMain)WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x is frmMain && x.Visible));
+        }
+
+        public string Home { get; }
+
+        public string ServerData { get; }
+
+        public frmMain MainForm { get; }
+
+        public T OnUI<T>(Func<T> Action)
+        {
+            return (T)MainForm.Invoke(Action);
+        }
+
+        public void OnUI(Action Action)
+        {
+            MainForm.Invoke(Action);
+        }
+
+        /// <summary>
+        /// Starts Action on the UI thread without waiting, for actions that show a modal dialog.
+        /// </summary>
+        public void Begin(Action Action)
+        {
+            MainForm.BeginInvoke(Action);
+        }
+
+        public T Get<T>(string strField)
+        {
+            return (T)typeof(frmMain).GetField(strField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MainForm);
+        }
+
+        public object Call(string strMethod, params object[] Arguments)
+        {
+            MethodInfo Method = typeof(frmMain).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .Single(x => x.Name == strMethod && x.GetParameters().Length == Arguments.Length);
+            return OnUI(() => Method.Invoke(MainForm, Arguments));
+        }
+
+        /// <summary>
+        /// Waits for an open form other than the main window, such as a dialog or a message box.
+        /// </summary>
+        public Form WaitForDialog(Func<Form, bool> Match = null)
+        {
+            return WaitFor(() => OnUI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x != MainForm && x.Visible && (Match == null || Match(x)))));
+        }
+
+        public void CloseDialog(Form Dialog)
+        {
+            OnUI(() => Dialog.Close());
+            WaitFor(() => OnUI(() => Dialog.Visible ? null : Dialog));
+        }
+
+        public static T WaitFor<T>(Func<T> Find, int nSeconds = 30) where T : class
+        {
+            DateTime Until = DateTime.UtcNow.AddSeconds(nSeconds);
+            while (DateTime.UtcNow < Until)
+            {
+                T Found = Find();
+                if (Found != null)
+                    return Found;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("Nothing appeared in time");
+        }
+
+        public void Dispose()
+        {
+            OnUI(() => MainForm.Close());
+            m_UIThread.Join(TimeSpan.FromSeconds(10));
+        }
+    }
+}

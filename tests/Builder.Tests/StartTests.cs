@@ -1,0 +1,25 @@
+using System.Configuration;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Builder.Tests
+{
+    [Collection(AppCollection.Name)]
+    public class StartTests
+    {
+        readonly AppFixture m_App;
+
+        public StartTests(AppFixture App)
+        {
+            m_App = App;
+        }
+
+        [Fact]
+        public void MainWindowAsksForALicense()
+        {
+            Assert.Equal("http://127.0.0.1:8766/", ConfigurationManager.AppSettings["VendorServer"]);
+            Assert.True(m_App.OnUI(() => m_App.MainForm.Visible));
+            Assert.Equal("Load a license", m_App.OnUI(() => m_App.Get<ToolStripStatusLabel>("tsslBuildDone").Text));
+        }
+    }
+}
