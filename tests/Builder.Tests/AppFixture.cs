@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Builder.Tests
@@ -29,6 +30,13 @@ namespace Builder.Tests
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("HOME", Home);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Home, "data"));
+            // Mono keeps the registry under the real home folder, so the last licence of an earlier
+            // run is forgotten here, as on a new machine.
+            ZENVAREL.Services.AppServices.SetId("Builder", false);
+            using (RegistryKey Key = ZENVAREL.Persistence.Storage.UserAppDataRegistry(false))
+            {
+                Key.DeleteValue("LastLicense", false);
+            }
             ServerData = Path.Combine(Home, "server");
             Directory.CreateDirectory(ServerData);
 
@@ -37,6 +45,7 @@ namespace Builder.Tests
             m_UIThread.IsBackground = true;
             m_UIThread.Start();
             MainForm = (frmMain)WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x is frmMain && x.Visible));
+            StatusAtStart = OnUI(() => Get<ToolStripStatusLabel>("tsslBuildDone").Text);
         }
 
         public string Home { get; }
@@ -44,6 +53,8 @@ namespace Builder.Tests
         public string ServerData { get; }
 
         public frmMain MainForm { get; }
+
+        public string StatusAtStart { get; }
 
         public T OnUI<T>(Func<T> Action)
         {
@@ -61,6 +72,15 @@ namespace Builder.Tests
         public void Begin(Action Action)
         {
             MainForm.BeginInvoke(Action);
+        }
+
+        /// <summary>
+        /// Loads a licence as Open License does once its file is chosen.
+        /// </summary>
+        public void LoadLicense(string strPath)
+        {
+            Call("LoadLicense", strPath);
+            Call("UpdateControls");
         }
 
         public T Get<T>(string strField)
@@ -99,13 +119,14 @@ namespace Builder.Tests
                     return Found;
                 Thread.Sleep(100);
             }
-            throw new TimeoutException("Nothing appeared in time");
+            throw new TimeoutException("Nothing appeared in time; open forms: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(x => x.GetType().Name + " '" + x.Text + "' " + x.Visible)));
         }
 
         public void Dispose()
         {
             OnUI(() => MainForm.Close());
             m_UIThread.Join(TimeSpan.FromSeconds(10));
+            Directory.Delete(Home, true);
         }
     }
 }

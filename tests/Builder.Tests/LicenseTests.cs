@@ -21,7 +21,7 @@ namespace Builder.Tests
         public void LoadedLicenseShowsItsDetailsAndIsRemembered()
         {
             string strPath = TestLicense.Create(m_App.Home);
-            m_App.Call("LoadLicense", strPath);
+            m_App.LoadLicense(strPath);
 
             Assert.Equal(TestLicense.Subject, m_App.OnUI(() => m_App.Get<TextBox>("txtLicensePath").Text));
             Assert.Equal("Never", m_App.OnUI(() => m_App.Get<TextBox>("txtLicenseExpires").Text));
@@ -48,8 +48,8 @@ namespace Builder.Tests
             Assert.IsType<FileNotFoundException>(Assert.Throws<LicenseFaultException>(() => new BuilderLicense(strText + ".missing", TestLicense.Password, m_App.Home)).InnerException);
             Assert.NotNull(Assert.Throws<LicenseFaultException>(() => new BuilderLicense(strWrongPassword, TestLicense.Password, m_App.Home)).InnerException);
 
-            m_App.Call("LoadLicense", TestLicense.Create(m_App.Home));
-            m_App.Begin(() => m_App.Call("LoadLicense", strWrongPassword));
+            m_App.LoadLicense(TestLicense.Create(m_App.Home));
+            m_App.Begin(() => m_App.LoadLicense(strWrongPassword));
             m_App.CloseDialog(m_App.WaitForDialog());
             Assert.Null(m_App.OnUI(() => m_App.Get<BuilderLicense>("m_License")));
         }
@@ -62,7 +62,7 @@ namespace Builder.Tests
             DateTime Past = DateTime.UtcNow.AddDays(-1);
             string strPath = TestLicense.Create(m_App.Home, bLicenseExpired ? Past : (DateTime?)null, Past);
 
-            m_App.Begin(() => m_App.Call("LoadLicense", strPath));
+            m_App.Begin(() => m_App.LoadLicense(strPath));
             Form Reminder = m_App.WaitForDialog(x => x is frmExpiredReminder);
             Assert.Equal(strReminder, m_App.OnUI(() => Reminder.Text));
             m_App.CloseDialog(Reminder);

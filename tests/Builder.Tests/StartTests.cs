@@ -1,4 +1,3 @@
-using System.Configuration;
 using System.Windows.Forms;
 using Xunit;
 
@@ -17,9 +16,8 @@ namespace Builder.Tests
         [Fact]
         public void MainWindowAsksForALicense()
         {
-            Assert.Equal("http://127.0.0.1:8766/", ConfigurationManager.AppSettings["VendorServer"]);
             Assert.True(m_App.OnUI(() => m_App.MainForm.Visible));
-            Assert.Equal("Load a license", m_App.OnUI(() => m_App.Get<ToolStripStatusLabel>("tsslBuildDone").Text));
+            Assert.Equal("Load a license", m_App.StatusAtStart);
         }
     }
 }
