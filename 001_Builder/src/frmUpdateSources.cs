@@ -19,9 +19,11 @@ namespace Builder
     {
         readonly List<InstallerStub> m_Installers;
         readonly BuilderLicense m_License;
-        readonly ListView lvPackages;
+        readonly ListBox lbPackages;
         readonly Button bttnInstall;
         readonly Label lblStatus;
+        // The packages are checked when the dialog shows; until then nothing is installed.
+        bool m_bChecking = true;
 
         public frmUpdateSources(List<InstallerStub> Installers, BuilderLicense License)
         {
@@ -35,16 +37,13 @@ namespace Builder
             MaximizeBox = false;
             MinimizeBox = false;
 
-            lvPackages = new ListView { Name = "lvPackages", View = View.Details, FullRowSelect = true, MultiSelect = false, HideSelection = false, Location = new Point(12, 12), Size = new Size(496, 170) };
-            lvPackages.Columns.Add("Package", 250);
-            lvPackages.Columns.Add("Installed", 110);
-            lvPackages.Columns.Add("Available", 110);
-            lvPackages.SelectedIndexChanged += (sender, e) => UpdateButtons();
+            lbPackages = new ListBox { Name = "lbPackages", Location = new Point(12, 12), Size = new Size(496, 170) };
+            lbPackages.SelectedIndexChanged += (sender, e) => UpdateButtons();
             lblStatus = new Label { Name = "lblStatus", Location = new Point(12, 190), Size = new Size(496, 20), Text = "Checking for packages..." };
             bttnInstall = new Button { Name = "bttnInstall", Text = "Install / Update", Location = new Point(314, 220), Size = new Size(100, 28), Enabled = false };
             bttnInstall.Click += bttnInstall_Click;
             var bttnClose = new Button { Text = "Close", Location = new Point(420, 220), Size = new Size(88, 28), DialogResult = DialogResult.Cancel };
-            Controls.AddRange(new Control[] { lvPackages, lblStatus, bttnInstall, bttnClose });
+            Controls.AddRange(new Control[] { lbPackages, lblStatus, bttnInstall, bttnClose });
             CancelButton = bttnClose;
 
             ShowPackages();
@@ -56,43 +55,41 @@ namespace Builder
             await CheckForUpdates();
         }
 
-        internal async Task CheckForUpdates()
+        async Task CheckForUpdates()
         {
             foreach (InstallerStub Stub in m_Installers)
             {
                 Stub.UpdateInfo = await new ApplicationUpdateEngine(Stub.Tag, Stub.InstalledVersion, null, m_License).CheckForUpdates();
             }
+            m_bChecking = false;
             lblStatus.Text = m_Installers.Any(x => x.UpdateInfo == null) ? "Couldn't reach the update server for every package." : "Checked for packages.";
             ShowPackages();
         }
 
         void ShowPackages()
         {
-            int nSelected = lvPackages.SelectedIndices.Count > 0 ? lvPackages.SelectedIndices[0] : 0;
-            lvPackages.Items.Clear();
+            int nSelected = Math.Max(lbPackages.SelectedIndex, 0);
+            lbPackages.Items.Clear();
             foreach (InstallerStub Stub in m_Installers)
             {
-                lvPackages.Items.Add(new ListViewItem(new[]
-                {
-                    Stub.Description,
-                    Stub.Installed ? Stub.InstalledVersion?.ToString() ?? "yes" : "no",
-                    Stub.UpdateInfo?.AvailableVersion.ToString() ?? "unknown"
-                }) { Tag = Stub });
+                lbPackages.Items.Add(Stub.Description + " - installed: " + (Stub.Installed ? Stub.InstalledVersion?.ToString() ?? "yes" : "no")
+                    + ", available: " + (Stub.UpdateInfo?.AvailableVersion.ToString() ?? "unknown"));
             }
-            if (nSelected < lvPackages.Items.Count)
-                lvPackages.Items[nSelected].Selected = true;
+            if (nSelected < lbPackages.Items.Count)
+                lbPackages.SelectedIndex = nSelected;
             UpdateButtons();
         }
 
+        InstallerStub SelectedStub => lbPackages.SelectedIndex >= 0 ? m_Installers[lbPackages.SelectedIndex] : null;
+
         void UpdateButtons()
         {
-            InstallerStub Stub = lvPackages.SelectedItems.Count > 0 ? lvPackages.SelectedItems[0].Tag as InstallerStub : null;
-            bttnInstall.Enabled = Stub != null && Stub.UpdateAvailable;
+            bttnInstall.Enabled = !m_bChecking && SelectedStub != null && SelectedStub.UpdateAvailable;
         }
 
         async void bttnInstall_Click(object sender, EventArgs e)
         {
-            var Stub = (InstallerStub)lvPackages.SelectedItems[0].Tag;
+            InstallerStub Stub = SelectedStub;
             bttnInstall.Enabled = false;
             lblStatus.Text = "Installing " + Stub.Description + "...";
             lblStatus.Text = await Install(Stub);

@@ -40,12 +40,27 @@ namespace Builder.Tests
             ServerData = Path.Combine(Home, "server");
             Directory.CreateDirectory(ServerData);
 
+            StartServer();
+
             m_UIThread = new Thread(() => typeof(frmMain).Assembly.EntryPoint.Invoke(null, null));
             m_UIThread.SetApartmentState(ApartmentState.STA);
             m_UIThread.IsBackground = true;
             m_UIThread.Start();
             MainForm = (frmMain)WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x is frmMain && x.Visible));
             StatusAtStart = OnUI(() => Get<ToolStripStatusLabel>("tsslBuildDone").Text);
+        }
+
+        UpdateServer.Server m_Server;
+
+        public void StartServer()
+        {
+            m_Server = new UpdateServer.Server(ServerPort, ServerData);
+            m_Server.Start();
+        }
+
+        public void StopServer()
+        {
+            m_Server.Dispose();
         }
 
         public string Home { get; }
@@ -69,9 +84,9 @@ namespace Builder.Tests
         /// <summary>
         /// Starts Action on the UI thread without waiting, for actions that show a modal dialog.
         /// </summary>
-        public void Begin(Action Action)
+        public IAsyncResult Begin(Action Action)
         {
-            MainForm.BeginInvoke(Action);
+            return MainForm.BeginInvoke(Action);
         }
 
         /// <summary>
@@ -103,6 +118,14 @@ namespace Builder.Tests
             return WaitFor(() => OnUI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x != MainForm && x.Visible && (Match == null || Match(x)))));
         }
 
+        /// <summary>
+        /// Clicks the dialog's button with this text, such as a message box's Yes.
+        /// </summary>
+        public void Click(Form Dialog, string strButton)
+        {
+            OnUI(() => Dialog.Controls.OfType<Button>().Single(x => x.Text.Replace("&", "") == strButton).PerformClick());
+        }
+
         public void CloseDialog(Form Dialog)
         {
             OnUI(() => Dialog.Close());
@@ -119,13 +142,14 @@ namespace Builder.Tests
                     return Found;
                 Thread.Sleep(100);
             }
-            throw new TimeoutException("Nothing appeared in time; open forms: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(x => x.GetType().Name + " '" + x.Text + "' " + x.Visible)));
+            throw new TimeoutException("Nothing appeared in time; open forms: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(x => x.GetType().Name + " '" + x.Text + "' " + x.Visible + " " + string.Join(";", x.Controls.Cast<Control>().Select(c => c.Name + "=" + c.Text + "/" + c.Enabled)))));
         }
 
         public void Dispose()
         {
             OnUI(() => MainForm.Close());
             m_UIThread.Join(TimeSpan.FromSeconds(10));
+            m_Server.Dispose();
             Directory.Delete(Home, true);
         }
     }

@@ -62,10 +62,11 @@ namespace Builder.Tests
             DateTime Past = DateTime.UtcNow.AddDays(-1);
             string strPath = TestLicense.Create(m_App.Home, bLicenseExpired ? Past : (DateTime?)null, Past);
 
-            m_App.Begin(() => m_App.LoadLicense(strPath));
+            IAsyncResult Loading = m_App.Begin(() => m_App.LoadLicense(strPath));
             Form Reminder = m_App.WaitForDialog(x => x is frmExpiredReminder);
             Assert.Equal(strReminder, m_App.OnUI(() => Reminder.Text));
             m_App.CloseDialog(Reminder);
+            m_App.MainForm.EndInvoke(Loading);
 
             Assert.Equal(!bLicenseExpired, m_App.OnUI(() => m_App.Get<ToolStripButton>("tsbNew").Enabled));
             Assert.False(m_App.OnUI(() => m_App.Get<Button>("bttnBuildInstaller").Enabled));
