@@ -62,7 +62,7 @@ namespace Builder
                 Stub.UpdateInfo = await new ApplicationUpdateEngine(Stub.Tag, Stub.InstalledVersion, null, m_License).CheckForUpdates();
             }
             m_bChecking = false;
-            lblStatus.Text = m_Installers.Any(x => x.UpdateInfo == null) ? "Couldn't reach the update server for every package." : "Checked for packages.";
+            lblStatus.Text = m_Installers.Any(x => x.UpdateInfo == null) ? "Some packages couldn't be had from the update server." : "Checked for packages.";
             ShowPackages();
         }
 

@@ -30,9 +30,14 @@ namespace ZENVAREL.Update
         string Scope { get; set; }
 
         /// <summary>
-        /// The newest version found by the last check; null when the server couldn't be reached.
+        /// The newest version found by the last check; null when none could be had.
         /// </summary>
         UpdateInfo Latest { get; }
+
+        /// <summary>
+        /// The server answered the last check.
+        /// </summary>
+        bool ServerAnswered { get; }
 
         bool IsUpdateAvailable { get; }
 
@@ -88,6 +93,11 @@ namespace ZENVAREL.Update
         }
 
         /// <summary>
+        /// The server answered the last check, whether or not it held a version.
+        /// </summary>
+        public bool ServerAnswered { get; private set; }
+
+        /// <summary>
         /// The newest version the server holds, or null when none could be had.
         /// </summary>
         public async Task<UpdateInfo> CheckForUpdates()
@@ -103,6 +113,7 @@ namespace ZENVAREL.Update
                     + "&version=" + Uri.EscapeDataString(m_InstalledVersion?.ToString() ?? string.Empty));
                 using (HttpResponseMessage Response = await Client.GetAsync(Query).ConfigureAwait(false))
                 {
+                    ServerAnswered = true;
                     if (!Response.IsSuccessStatusCode)
                         return null;
 
@@ -134,6 +145,8 @@ namespace ZENVAREL.Update
 
         public UpdateInfo Latest { get; private set; }
 
+        public bool ServerAnswered { get; private set; }
+
         public Version RunningVersion => new Version(Application.ProductVersion);
 
         public bool IsUpdateAvailable => Latest != null && Latest.AvailableVersion > RunningVersion;
@@ -145,7 +158,9 @@ namespace ZENVAREL.Update
         /// </summary>
         public async Task BeginCheck(IWin32Window Owner, bool bSilent)
         {
-            Latest = await new ApplicationUpdateEngine(m_strProduct, RunningVersion, Scope, null).CheckForUpdates();
+            var Engine = new ApplicationUpdateEngine(m_strProduct, RunningVersion, Scope, null);
+            Latest = await Engine.CheckForUpdates();
+            ServerAnswered = Engine.ServerAnswered;
             CheckCompleted?.Invoke(this, EventArgs.Empty);
             if (!bSilent)
             {
@@ -155,7 +170,7 @@ namespace ZENVAREL.Update
 
         internal static string Describe(IApplicationUpdateManager Manager)
         {
-            if (Manager.Latest == null)
+            if (!Manager.ServerAnswered)
                 return "Couldn't reach the update server.";
             return Manager.IsUpdateAvailable ? "Version " + Manager.Latest.AvailableVersion + " is available." : "You have the newest version.";
         }
@@ -197,7 +212,7 @@ namespace ZENVAREL.Update
 
         void UpdateManager_CheckCompleted(object sender, EventArgs e)
         {
-            if (m_UpdateManager.Latest == null)
+            if (!m_UpdateManager.ServerAnswered)
                 Text = "Couldn't check for updates";
             else
                 Text = m_UpdateManager.IsUpdateAvailable ? "Update available: " + m_UpdateManager.Latest.AvailableVersion : "Up to date";
