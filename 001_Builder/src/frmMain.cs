@@ -467,8 +467,7 @@ namespace Builder
             string strStatus = string.Empty;
             clbCheckList.Items.Clear();
 
-            // An expired licence counts as not loaded for every enable decision below. The build
-            // button is the one exception: it only tests m_License for null.
+            // An expired licence counts as not loaded for every enable decision below.
             bool bLicenseLoaded = (m_License != null && !m_License.IsLicenseExpired);
             clbCheckList.Items.Add(@"Valid License", bLicenseLoaded);
             UpdateStatus(ref strStatus, !bLicenseLoaded, @"Load a license");
@@ -536,7 +535,7 @@ namespace Builder
             tsbOpenSolution.Enabled = bLicenseLoaded;
             tsbSave.Enabled = bSolutionFileExists;
             bool bCanBuild = bLoadedAndValidName && bProjectFilesExist && bHasProjects && bInstallerStubFilePresent && bParsedVersion && bCustomLicenseIsValid && bValidSettings && bPolicyFilesValid;
-            bttnBuildInstaller.Enabled = m_License != null && bCanBuild;
+            bttnBuildInstaller.Enabled = bLicenseLoaded && bCanBuild;
             UpdateStatus(ref strStatus, !bCanBuild, @"Complete configuration");
             if (string.IsNullOrEmpty(strStatus))
             {

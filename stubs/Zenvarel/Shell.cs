@@ -10,6 +10,17 @@ using ZENVAREL.Persistence;
 
 namespace ZENVAREL.Shell
 {
+    /// <summary>
+    /// Opens a page, a folder or a file with the desktop's own program for it, through xdg-open.
+    /// </summary>
+    static class Desktop
+    {
+        public static void Open(string strTarget)
+        {
+            Process.Start(new ProcessStartInfo("xdg-open", "\"" + strTarget + "\"") { UseShellExecute = false });
+        }
+    }
+
     public static class WebBrowser
     {
         /// <summary>
@@ -17,7 +28,7 @@ namespace ZENVAREL.Shell
         /// </summary>
         public static void ShowUrl(Uri Page)
         {
-            Process.Start(new ProcessStartInfo(Page.AbsoluteUri) { UseShellExecute = true });
+            Desktop.Open(Page.AbsoluteUri);
         }
     }
 
@@ -30,7 +41,7 @@ namespace ZENVAREL.Shell
         {
             if (!string.IsNullOrEmpty(strPath))
             {
-                Process.Start(new ProcessStartInfo(Path.GetFullPath(strPath)) { UseShellExecute = true });
+                Desktop.Open(Path.GetFullPath(strPath));
             }
         }
 

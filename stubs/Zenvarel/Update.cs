@@ -1,7 +1,6 @@
 // Stand-in for the maker's framework (ZENVAREL): application and package updates from the vendor's server.
 using System;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Net.Http;
@@ -183,7 +182,7 @@ namespace ZENVAREL.Update
         {
             string strPath = Path.Combine(Storage.UserLocalAppDataPath(), Latest.FileName);
             await Latest.DownloadTo(strPath);
-            Process.Start(new ProcessStartInfo(strPath) { UseShellExecute = true });
+            Shell.Desktop.Open(strPath);
             m_Application.ExitApplication();
         }
     }

@@ -59,6 +59,9 @@ namespace Builder.Tests
         [InlineData(false, "Maintenance Period Expired")]
         public void ExpiredLicenseShowsTheReminder(bool bLicenseExpired, string strReminder)
         {
+            m_App.LoadLicense(TestLicense.Create(m_App.Home));
+            TestSolution.InstallTemplate();
+            m_App.Call("LoadProject", TestSolution.Create(m_App.Home, m_App.OnUI(() => m_App.Get<BuilderLicense>("m_License"))));
             DateTime Past = DateTime.UtcNow.AddDays(-1);
             string strPath = TestLicense.Create(m_App.Home, bLicenseExpired ? Past : (DateTime?)null, Past);
 
@@ -69,7 +72,7 @@ namespace Builder.Tests
             m_App.MainForm.EndInvoke(Loading);
 
             Assert.Equal(!bLicenseExpired, m_App.OnUI(() => m_App.Get<ToolStripButton>("tsbNew").Enabled));
-            Assert.False(m_App.OnUI(() => m_App.Get<Button>("bttnBuildInstaller").Enabled));
+            Assert.Equal(!bLicenseExpired, m_App.OnUI(() => m_App.Get<Button>("bttnBuildInstaller").Enabled));
         }
     }
 }
