@@ -52,6 +52,10 @@ namespace UpdateServer
                 {
                     Answer(Context);
                 }
+                catch (HttpListenerException)
+                {
+                    // The client went away before the answer was sent.
+                }
                 catch (Exception Error) when (Error is IOException || Error is FormatException || Error is ArgumentException || Error is UnauthorizedAccessException)
                 {
                     Reply(Context, 400, Error.Message);

@@ -49,7 +49,7 @@ namespace Builder.Tests
                 Assert.Equal(new[] { "prjDemo.mlpz", "prjSecond.mlpz", "prjCustom_license_agreement.rtf" }, Query(Installer, "SELECT `File` FROM `File` WHERE `Sequence` > 1 ORDER BY `Sequence`"));
                 Assert.Equal(new[] { "mlhDemos" }, Query(Installer, "SELECT `Directory_` FROM `Component` WHERE `Component`='prjSecond.mlpz'"));
                 Assert.Equal(3, Query(Installer, "SELECT `Component_` FROM `FeatureComponents` WHERE `Feature_`='ProductFeature' AND `Component_`<>'MainApplication'").Length);
-                Assert.Equal(new[] { "Shortcut0", "SC0.pro|Second demo", "\"Data\\Demos/Second.mlpz\"".Replace("/", Path.DirectorySeparatorChar.ToString()) }, Query(Installer, "SELECT `Shortcut`, `Name`, `Arguments` FROM `Shortcut`"));
+                Assert.Equal(new[] { "Shortcut0", "SC0.pro|Second demo", "\"" + Path.Combine(@"Data\Demos", "Second.mlpz") + "\"" }, Query(Installer, "SELECT `Shortcut`, `Name`, `Arguments` FROM `Shortcut`"));
                 Assert.Single(Query(Installer, "SELECT `Registry` FROM `Registry` WHERE `Component_`='Shortcut0'"));
                 Assert.Equal(new[] { "4", "#Projects.cab" }, Query(Installer, "SELECT `LastSequence`, `Cabinet` FROM `Media` WHERE `DiskId`=2"));
                 Assert.Contains("Test licence terms", Query(Installer, "SELECT `Text` FROM `Control` WHERE `Control`='CustomLicenseText'").Single());
