@@ -57,12 +57,18 @@ namespace Builder
 
         async Task CheckForUpdates()
         {
+            bool bServerAnswered = true;
             foreach (InstallerStub Stub in m_Installers)
             {
-                Stub.UpdateInfo = await new ApplicationUpdateEngine(Stub.Tag, Stub.InstalledVersion, null, m_License).CheckForUpdates();
+                var Engine = new ApplicationUpdateEngine(Stub.Tag, Stub.InstalledVersion, null, m_License);
+                Stub.UpdateInfo = await Engine.CheckForUpdates();
+                bServerAnswered &= Engine.ServerAnswered;
             }
             m_bChecking = false;
-            lblStatus.Text = m_Installers.Any(x => x.UpdateInfo == null) ? "Some packages couldn't be had from the update server." : "Checked for packages.";
+            if (!bServerAnswered)
+                lblStatus.Text = "Couldn't reach the update server.";
+            else
+                lblStatus.Text = m_Installers.Any(x => x.UpdateInfo == null) ? "Some packages aren't on the update server." : "Checked for packages.";
             ShowPackages();
         }
 

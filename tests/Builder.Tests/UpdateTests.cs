@@ -93,7 +93,7 @@ namespace Builder.Tests
                 m_App.LoadLicense(TestLicense.Create(m_App.Home, strTag: strTag));
                 m_App.Begin(() => m_App.Call("tsbUpdateSources_Click", null, EventArgs.Empty));
                 Form Sources = m_App.WaitForDialog(x => x is frmUpdateSources);
-                AppFixture.WaitFor(() => m_App.OnUI(() => Sources.Controls["lblStatus"].Text.StartsWith("Some packages") ? Sources : null));
+                AppFixture.WaitFor(() => m_App.OnUI(() => Sources.Controls["lblStatus"].Text == "Couldn't reach the update server." ? Sources : null));
                 Assert.False(m_App.OnUI(() => Sources.Controls["bttnInstall"].Enabled));
                 m_App.CloseDialog(Sources);
             }
