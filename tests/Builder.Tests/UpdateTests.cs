@@ -37,7 +37,7 @@ namespace Builder.Tests
                 Publish(strTag, "public", strVersion, "Installer.msi");
                 m_App.LoadLicense(strLicense);
                 Form Prompt = m_App.WaitForDialog();
-                Assert.Contains("Update the Standard installer package to verion " + strVersion + "?", m_App.OnUI(() => string.Concat(Prompt.Controls.Cast<Control>().Select(x => x.Text)) + Prompt.Text + PromptText(Prompt)));
+                Assert.Contains("Update the Standard installer package to verion " + strVersion + "?", m_App.OnUI(() => PromptText(Prompt)));
                 m_App.Click(Prompt, "Yes");
 
                 Form Sources = m_App.WaitForDialog(x => x is frmUpdateSources);
