@@ -66,12 +66,18 @@ namespace Microsoft.Deployment.WindowsInstaller
         {
             if (Text == IntPtr.Zero)
                 return null;
+            string strText = ReadString(Text);
+            g_free(Text);
+            return strText;
+        }
+
+        static string ReadString(IntPtr Text)
+        {
             int nLength = 0;
             while (Marshal.ReadByte(Text, nLength) != 0)
                 nLength++;
             byte[] Bytes = new byte[nLength];
             Marshal.Copy(Text, Bytes, 0, nLength);
-            g_free(Text);
             return Encoding.UTF8.GetString(Bytes);
         }
 
@@ -83,23 +89,12 @@ namespace Microsoft.Deployment.WindowsInstaller
             if (Error != IntPtr.Zero)
             {
                 var Detail = (GError)Marshal.PtrToStructure(Error, typeof(GError));
-                string strMessage = TakeMessage(Detail.Message);
+                string strMessage = Detail.Message == IntPtr.Zero ? string.Empty : ReadString(Detail.Message);
                 g_error_free(Error);
                 throw new InstallerException(strWhat + ": " + strMessage);
             }
             if (!bSucceeded)
                 throw new InstallerException(strWhat + " failed");
-        }
-
-        static string TakeMessage(IntPtr Message)
-        {
-            int nLength = 0;
-            while (Message != IntPtr.Zero && Marshal.ReadByte(Message, nLength) != 0)
-                nLength++;
-            byte[] Bytes = new byte[nLength];
-            if (nLength > 0)
-                Marshal.Copy(Message, Bytes, 0, nLength);
-            return Encoding.UTF8.GetString(Bytes);
         }
     }
 
