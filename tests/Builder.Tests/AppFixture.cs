@@ -126,10 +126,16 @@ namespace Builder.Tests
             OnUI(() => Dialog.Controls.OfType<Button>().Single(x => x.Text.Replace("&", "") == strButton).PerformClick());
         }
 
-        public void CloseDialog(Form Dialog)
+        /// <summary>
+        /// Closes the dialog, then waits for the action that showed it (if Begin started it) to end,
+        /// so that the next test doesn't run inside the dialog's message loop.
+        /// </summary>
+        public void CloseDialog(Form Dialog, IAsyncResult Showing = null)
         {
             OnUI(() => Dialog.Close());
             WaitFor(() => OnUI(() => Dialog.Visible ? null : Dialog));
+            if (Showing != null)
+                MainForm.EndInvoke(Showing);
         }
 
         public static T WaitFor<T>(Func<T> Find, int nSeconds = 30) where T : class

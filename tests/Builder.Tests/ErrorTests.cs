@@ -36,12 +36,12 @@ namespace Builder.Tests
         [Fact]
         public void CrashIsReportedToTheServer()
         {
-            m_App.Begin(() => Dispatch(() => m_App.Get<ToolStripMenuItem>("mnuDebugCrash").PerformClick()));
+            IAsyncResult Crashing = m_App.Begin(() => Dispatch(() => m_App.Get<ToolStripMenuItem>("mnuDebugCrash").PerformClick()));
             Form Report = m_App.WaitForDialog(x => x is frmReportBug);
             m_App.OnUI(() => Report.Controls["txtNote"].Text = "Pressed Crash");
             m_App.Click(Report, "Send");
             Assert.Equal("The report was sent. Thank you.", m_App.OnUI(() => Report.Controls["lblResult"].Text));
-            m_App.CloseDialog(Report);
+            m_App.CloseDialog(Report, Crashing);
 
             string strReport = File.ReadAllText(Directory.GetFiles(Path.Combine(m_App.ServerData, "bug-reports")).Single());
             Assert.Contains("System.ArgumentNullException", strReport);
@@ -51,10 +51,10 @@ namespace Builder.Tests
         [Fact]
         public void NotSupportedIsAPlainError()
         {
-            m_App.Begin(() => Dispatch(() => throw new NotSupportedException("Not here")));
+            IAsyncResult Failing = m_App.Begin(() => Dispatch(() => throw new NotSupportedException("Not here")));
             Form Message = m_App.WaitForDialog();
             Assert.IsNotType<frmReportBug>(Message);
-            m_App.CloseDialog(Message);
+            m_App.CloseDialog(Message, Failing);
         }
     }
 }

@@ -49,8 +49,8 @@ namespace Builder.Tests
             Assert.NotNull(Assert.Throws<LicenseFaultException>(() => new BuilderLicense(strWrongPassword, TestLicense.Password, m_App.Home)).InnerException);
 
             m_App.LoadLicense(TestLicense.Create(m_App.Home));
-            m_App.Begin(() => m_App.LoadLicense(strWrongPassword));
-            m_App.CloseDialog(m_App.WaitForDialog());
+            IAsyncResult Loading = m_App.Begin(() => m_App.LoadLicense(strWrongPassword));
+            m_App.CloseDialog(m_App.WaitForDialog(), Loading);
             Assert.Null(m_App.OnUI(() => m_App.Get<BuilderLicense>("m_License")));
         }
 
@@ -68,8 +68,7 @@ namespace Builder.Tests
             IAsyncResult Loading = m_App.Begin(() => m_App.LoadLicense(strPath));
             Form Reminder = m_App.WaitForDialog(x => x is frmExpiredReminder);
             Assert.Equal(strReminder, m_App.OnUI(() => Reminder.Text));
-            m_App.CloseDialog(Reminder);
-            m_App.MainForm.EndInvoke(Loading);
+            m_App.CloseDialog(Reminder, Loading);
 
             Assert.Equal(!bLicenseExpired, m_App.OnUI(() => m_App.Get<ToolStripButton>("tsbNew").Enabled));
             Assert.Equal(!bLicenseExpired, m_App.OnUI(() => m_App.Get<Button>("bttnBuildInstaller").Enabled));

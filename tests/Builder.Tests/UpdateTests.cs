@@ -91,11 +91,11 @@ namespace Builder.Tests
                 Assert.Equal("Couldn't check for updates", m_App.OnUI(() => m_App.Get<ToolStripStatusLabel>("ccStatusBarUpdateIndicator1").Text));
 
                 m_App.LoadLicense(TestLicense.Create(m_App.Home, strTag: strTag));
-                m_App.Begin(() => m_App.Call("tsbUpdateSources_Click", null, EventArgs.Empty));
+                IAsyncResult Updating = m_App.Begin(() => m_App.Call("tsbUpdateSources_Click", null, EventArgs.Empty));
                 Form Sources = m_App.WaitForDialog(x => x is frmUpdateSources);
                 AppFixture.WaitFor(() => m_App.OnUI(() => Sources.Controls["lblStatus"].Text == "Couldn't reach the update server." ? Sources : null));
                 Assert.False(m_App.OnUI(() => Sources.Controls["bttnInstall"].Enabled));
-                m_App.CloseDialog(Sources);
+                m_App.CloseDialog(Sources, Updating);
             }
             finally
             {
