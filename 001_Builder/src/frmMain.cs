@@ -851,6 +851,7 @@ namespace Builder
                 // leaves the previous solution path in place.
                 m_strSolutionPath = strSolutionPath;
                 txtSolutionFile.Text = m_strSolutionPath;
+                m_RecentProjectsManager.AddFilePath(strSolutionPath);
             }
         }
 

@@ -40,12 +40,14 @@ namespace Builder.Tests
             string strCopy = Path.Combine(Path.GetDirectoryName(strSolution), "Copy.mdsx");
 
             m_App.Call("DoSave", strCopy);
-            m_App.Call("LoadProject", strCopy);
+            Assert.Equal(strCopy, m_App.OnUI(() => m_App.Get<ToolStripSplitButton>("tsbOpenSolution").DropDownItems[0].Text));
+            m_App.Call("LoadProject", strSolution);
+            m_App.OnUI(() => m_App.Get<ToolStripSplitButton>("tsbOpenSolution").DropDownItems.Cast<ToolStripItem>().Single(x => x.Text == strCopy).PerformClick());
 
+            Assert.Equal(strCopy, m_App.OnUI(() => m_App.Get<string>("m_strSolutionPath")));
             Assert.Equal(strOriginal, m_App.OnUI(() => Describe(m_App.Get<ReleaseSettings>("m_CurrentRelease"))));
             Assert.Equal(new[] { "Demo", "Second demo" }, m_App.OnUI(() => m_App.Get<ListBox>("lbProjects").Items.Cast<object>().Select(x => x.ToString()).ToArray()));
             Assert.Equal("License.rtf", m_App.OnUI(() => m_App.Get<TextBox>("txtCustomLicenseFile").Text));
-            Assert.Equal(strCopy, m_App.OnUI(() => m_App.Get<ToolStripSplitButton>("tsbOpenSolution").DropDownItems[0].Text));
         }
 
         [Fact]
