@@ -361,9 +361,9 @@ namespace ZENVAREL.Persistence
                 }
             }
 
+            var Content = Parts.Where(x => !x.Key.StartsWith(SignaturePartPrefix)).ToDictionary(x => x.Key, x => x.Value);
             foreach (var Part in Parts.Where(x => x.Key.StartsWith(SignaturePartPrefix)))
             {
-                var Content = Parts.Where(x => !x.Key.StartsWith(SignaturePartPrefix)).ToDictionary(x => x.Key, x => x.Value);
                 if (!IsSignatureValid(Part.Value, Content))
                     throw new InvalidDataException("A signature in '" + m_strPath + "' doesn't match its content.");
                 m_Signatures[ReadXml(Part.Value).GetAttribute("id")] = Part.Value;

@@ -98,6 +98,19 @@ namespace Builder.Tests
             Call("UpdateControls");
         }
 
+        /// <summary>
+        /// Loads a valid licence, installs the installer template and opens a complete test
+        /// solution; returns the solution file's path.
+        /// </summary>
+        public string OpenSolution(string strVisualizer = "Plot", string strPolicy = TestSolution.ValidPolicy)
+        {
+            LoadLicense(TestLicense.Create(Home));
+            TestSolution.InstallTemplate();
+            string strSolution = TestSolution.Create(Home, OnUI(() => Get<BuilderLicense>("m_License")), strVisualizer, strPolicy);
+            Call("LoadProject", strSolution);
+            return strSolution;
+        }
+
         public T Get<T>(string strField)
         {
             return (T)typeof(frmMain).GetField(strField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MainForm);

@@ -21,10 +21,7 @@ namespace Builder.Tests
 
         string Build(string strVisualizer = "Plot", string strPolicy = TestSolution.ValidPolicy)
         {
-            m_App.LoadLicense(TestLicense.Create(m_App.Home));
-            TestSolution.InstallTemplate();
-            string strSolution = TestSolution.Create(m_App.Home, m_App.OnUI(() => m_App.Get<BuilderLicense>("m_License")), strVisualizer, strPolicy);
-            m_App.Call("LoadProject", strSolution);
+            string strSolution = m_App.OpenSolution(strVisualizer, strPolicy);
             Assert.True(m_App.OnUI(() => m_App.Get<Button>("bttnBuildInstaller").Enabled));
 
             m_App.Call("bttnBuildInstaller_Click", null, EventArgs.Empty);

@@ -59,9 +59,7 @@ namespace Builder.Tests
         [InlineData(false, "Maintenance Period Expired")]
         public void ExpiredLicenseShowsTheReminder(bool bLicenseExpired, string strReminder)
         {
-            m_App.LoadLicense(TestLicense.Create(m_App.Home));
-            TestSolution.InstallTemplate();
-            m_App.Call("LoadProject", TestSolution.Create(m_App.Home, m_App.OnUI(() => m_App.Get<BuilderLicense>("m_License"))));
+            m_App.OpenSolution();
             DateTime Past = DateTime.UtcNow.AddDays(-1);
             string strPath = TestLicense.Create(m_App.Home, bLicenseExpired ? Past : (DateTime?)null, Past);
 

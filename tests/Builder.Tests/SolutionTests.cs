@@ -17,15 +17,6 @@ namespace Builder.Tests
             m_App = App;
         }
 
-        string OpenSolution()
-        {
-            m_App.LoadLicense(TestLicense.Create(m_App.Home));
-            TestSolution.InstallTemplate();
-            string strSolution = TestSolution.Create(m_App.Home, m_App.OnUI(() => m_App.Get<BuilderLicense>("m_License")));
-            m_App.Call("LoadProject", strSolution);
-            return strSolution;
-        }
-
         static string Describe(ReleaseSettings Release)
         {
             return string.Join("|", Release.ProductName, Release.ProductVersion, Release.UpgradeCode, Release.Manufacturer, Release.EmailAddress, Release.Website, Release.OutputPath, Release.RelativeOutputPath)
@@ -35,7 +26,7 @@ namespace Builder.Tests
         [Fact]
         public void SavedSolutionOpensAgainWithTheSameSettings()
         {
-            string strSolution = OpenSolution();
+            string strSolution = m_App.OpenSolution();
             string strOriginal = m_App.OnUI(() => Describe(m_App.Get<ReleaseSettings>("m_CurrentRelease")));
             string strCopy = Path.Combine(Path.GetDirectoryName(strSolution), "Copy.mdsx");
 
@@ -53,7 +44,7 @@ namespace Builder.Tests
         [Fact]
         public void AddedProjectPathsAreKeptRelativeToTheSolution()
         {
-            string strFolder = Path.GetDirectoryName(OpenSolution());
+            string strFolder = Path.GetDirectoryName(m_App.OpenSolution());
             string strOutside = Path.Combine(m_App.Home, "Outside.mlpz");
 
             ProjectItem Inside = AddProject(Path.Combine(strFolder, "Data", "Second.mlpz"));
@@ -79,7 +70,7 @@ namespace Builder.Tests
         [Fact]
         public void IncompleteSolutionCantBeBuilt()
         {
-            string strFolder = Path.GetDirectoryName(OpenSolution());
+            string strFolder = Path.GetDirectoryName(m_App.OpenSolution());
             Assert.True(m_App.OnUI(() => m_App.Get<Button>("bttnBuildInstaller").Enabled));
 
             m_App.OnUI(() => m_App.Get<TextBox>("txtVersion").Text = "1.256.0");
