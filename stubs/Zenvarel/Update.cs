@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -183,7 +184,17 @@ namespace ZENVAREL.Update
             string strPath = Path.Combine(Storage.UserLocalAppDataPath(), Latest.FileName);
             await Latest.DownloadTo(strPath);
             Shell.Desktop.Open(strPath);
-            m_Application.ExitApplication();
+
+            // A window takes no close request while a dialog is shown over it, so with the update
+            // dialog open the application is asked to exit once its caller has disposed of it.
+            Form Dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(Open => Open.Modal);
+            if (Dialog == null)
+            {
+                m_Application.ExitApplication();
+                return;
+            }
+            Dialog.Disposed += (sender, e) => m_Application.ExitApplication();
+            Dialog.Close();
         }
     }
 
