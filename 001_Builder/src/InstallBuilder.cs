@@ -433,6 +433,7 @@ namespace Builder
             cabView.SetStream(1, strCabinetFilePath);
             string strCmd = string.Format("INSERT INTO `_Streams` (`Data`,`Name`) VALUES (?,'{0}')", Path.GetFileName(strCabinetFilePath));
             db.Execute(strCmd, cabView);
+            cabView.Dispose();
             // Now, using the external cabinet file and the file table, 
             // we create a file table entry for the cabinet itself. Whew!
             int lastSeq = db.ExecuteIntegerQuery("SELECT `Sequence` FROM `File` ORDER BY `Sequence`").Last();
@@ -453,8 +454,8 @@ namespace Builder
             // Upgrade rows then replace.
             UpdateProperty(db, "ProductCode", FormatGuidForMSI(Guid.NewGuid()));
 
-            string support = Release.Manufacturer;
-            // The manufacturer is preferred; the email is used only when it is empty.
+            string support = Release.Website;
+            // The website is preferred; the email is used only when it is empty.
             if (string.IsNullOrEmpty(support))
                 support = Release.EmailAddress;
 

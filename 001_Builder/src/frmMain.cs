@@ -207,7 +207,7 @@ namespace Builder
                     ApplicationUpdateEngine Engine = new ApplicationUpdateEngine(Stub.Tag, Stub.InstalledVersion, null, License);
                     Engine.CheckForUpdates().ContinueWith(x =>
                         {
-                            if (x.IsCompleted && x.Result != null)
+                            if (x.Status == TaskStatus.RanToCompletion && x.Result != null)
                             {
                                 Stub.UpdateInfo = x.Result;
                                 if (Stub.UpdateAvailable)
@@ -225,8 +225,8 @@ namespace Builder
                             }
                             else
                             {
-                                // A check that produced no result clears any earlier update info
-                                // for that stub.
+                                // A check that produced no result, or failed, clears any earlier
+                                // update info for that stub.
                                 Stub.UpdateInfo = null;
                             }
                         }, TaskScheduler.FromCurrentSynchronizationContext());
@@ -818,6 +818,13 @@ namespace Builder
         {
             if (VerifyHaveRelease())
             {
+                // UpdateReleaseData needs a version that parses, so any other text is refused
+                // before anything is saved.
+                if (!Version.TryParse(txtVersion.Text, out _))
+                {
+                    ShowError(@"Enter a valid version, such as 1.0.0");
+                    return;
+                }
                 UpdateReleaseData();
 
                 // Do save

@@ -21,7 +21,7 @@ namespace Builder.Tests
         /// Runs Action as the message loop runs an event handler, which hands what it throws to
         /// Application.OnThreadException.
         /// </summary>
-        static void Dispatch(Action Action)
+        internal static void Dispatch(Action Action)
         {
             try
             {

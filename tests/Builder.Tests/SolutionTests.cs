@@ -42,6 +42,20 @@ namespace Builder.Tests
         }
 
         [Fact]
+        public void UnparsableVersionIsRefusedOnSave()
+        {
+            string strSolution = m_App.OpenSolution();
+            string strSaved = File.ReadAllText(strSolution);
+            m_App.OnUI(() => m_App.Get<TextBox>("txtVersion").Text = "1.x");
+
+            IAsyncResult Saving = m_App.Begin(() => ErrorTests.Dispatch(() => m_App.Get<ToolStripSplitButton>("tsbSave").PerformClick()));
+            Form Message = m_App.WaitForDialog();
+            Assert.Equal("Enter a valid version, such as 1.0.0", m_App.OnUI(() => UpdateTests.PromptText(Message)));
+            m_App.CloseDialog(Message, Saving);
+            Assert.Equal(strSaved, File.ReadAllText(strSolution));
+        }
+
+        [Fact]
         public void AddedProjectPathsAreKeptRelativeToTheSolution()
         {
             string strFolder = Path.GetDirectoryName(m_App.OpenSolution());

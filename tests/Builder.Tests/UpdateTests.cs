@@ -54,7 +54,7 @@ namespace Builder.Tests
             }
         }
 
-        static string PromptText(Form Prompt)
+        internal static string PromptText(Form Prompt)
         {
             // Mono's message box paints its text instead of holding it in a control.
             var Field = Prompt.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
