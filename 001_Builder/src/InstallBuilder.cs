@@ -196,7 +196,7 @@ namespace Builder
         {
             // For example, company "Acme", product "Tools" and "a\\b.mlpz" give
             // "Acme\\Tools\\b.mlpz".
-            string strCatalogItemPath = string.Format(License.CompanyName + "\\" + Release.ProductName + "\\" + Path.GetFileName(item.ProjectFileSourcePath));
+            string strCatalogItemPath = License.CompanyName + "\\" + Release.ProductName + "\\" + Path.GetFileName(item.ProjectFileSourcePath);
 
             var settings = new PackageSettings
             {
@@ -299,7 +299,7 @@ namespace Builder
 
         void UpdateInstallerDatabase(string strCabPath, string strInstallerPath)
         {
-            using (var db = new Microsoft.Deployment.WindowsInstaller.Database(strInstallerPath, DatabaseOpenMode.Transact))
+            using (var db = new Database(strInstallerPath, DatabaseOpenMode.Transact))
             {
                 UpdateProductProperties(db);
 
@@ -605,18 +605,18 @@ namespace Builder
             // Sequence numbers continue from the highest one already in the template, so each new
             // file follows the template's own files; an empty File table makes Last throw.
             int lastSeq = db.ExecuteIntegerQuery(strSql).Last();
-            lastSeq = lastSeq + 1;
+            lastSeq++;
 
             // Attributes 512 marks the file as compressed, matching its place in the cabinet;
             // Language 0 means language neutral.
-            strSql = string.Format("INSERT INTO File (`File`,`Component_`,`FileName`,`FileSize`,`Version`,`Language`,`Attributes`,`Sequence`) VALUES (?,?,?,?,?,0,512,?)");
+            strSql = "INSERT INTO File (`File`,`Component_`,`FileName`,`FileSize`,`Version`,`Language`,`Attributes`,`Sequence`) VALUES (?,?,?,?,?,0,512,?)";
             using (var view = db.OpenView(strSql))
             {
                 using (var record = new Record(6))
                 {
-                    record[1] = (string)strFileKey; //primary key
-                    record[2] = (string)strComponentKey;
-                    record[3] = (string)strFileName;
+                    record[1] = strFileKey; //primary key
+                    record[2] = strComponentKey;
+                    record[3] = strFileName;
                     record[4] = lFileSize;             //size
                     record[5] = Release.ProductVersion;
                     record[6] = lastSeq;           //sequence
@@ -654,7 +654,7 @@ namespace Builder
 
         void CreateShortcutRecord(Database db, ProjectItem Item, string strShortcutId, string strShortName, Guid gComponentId)
         {
-            string strName = string.Format(strShortName + ".pro|" + Item.Name);
+            string strName = strShortName + ".pro|" + Item.Name;
             string strProjectPublishedPath = Path.GetFileName(Item.ProjectFileSourcePath);
             if (!string.IsNullOrEmpty(Item.DestinationFolder))
             {
@@ -684,7 +684,7 @@ namespace Builder
         {
             // A per-user registry value gives the shortcut component a key path under HKCU (Root
             // 1).
-            string strKeyPath = string.Format(@"Software\TorviTor\Host\Shortcut Keys\" + gRegistryKeyPath);
+            string strKeyPath = @"Software\TorviTor\Host\Shortcut Keys\" + gRegistryKeyPath;
             string strIdentifier = GuidToIdentifier(RegistryKeyIdentifierPrefix, gRegistryKeyPath);
 
             var creg = string.Format("INSERT INTO `Registry` (`Registry`,`Root`,`Key`,`Name`,`Value`,`Component_`) VALUES ('{0}',1,'{1}','{2}','#1','{3}')", 
@@ -713,8 +713,7 @@ namespace Builder
             string strFileName = Path.GetFileName(strPath);
             // Gives "short|long" form; for example prefix "Prj", id 3 and "Demo.mlpz" give
             // "Prj3.mlz|Demo.mlpz".
-            string strMixedFilename = string.Format("{0}{1}.mlz|{2}", strPrefix, nId, strFileName);
-            return strMixedFilename;
+            return string.Format("{0}{1}.mlz|{2}", strPrefix, nId, strFileName);
         }
 
         private string FormatGuidForMSI(Guid g)
@@ -731,14 +730,7 @@ namespace Builder
             // Hyphens aren't allowed in identifiers, so they become underscores.
             string strId = g.ToString();
 
-            for (int i = 0; i < strId.Length; i++)
-            {
-                char c = strId[i];
-                if (c == '-')
-                    strId = strId.Replace(c, '_');
-            }
-
-            return strPrefix + strId;
+            return strPrefix + strId.Replace('-', '_');
         }
 
     }
