@@ -828,15 +828,13 @@ namespace Builder
                 UpdateReleaseData();
 
                 // Do save
-                string strPathToSave = strSolutionPath;
-
                 XmlWriterSettings XML = new XmlWriterSettings()
                 {
                     Indent = true
                 };
                 // This layout must match the paths LoadProject reads: release-settings,
                 // installer-stub and custom-license under the root element.
-                using (XmlWriter Writer = XmlWriter.Create(strPathToSave, XML))
+                using (XmlWriter Writer = XmlWriter.Create(strSolutionPath, XML))
                 {
                     Writer.WriteStartDocument();
                     Writer.WriteStartElement(@"evberex-developer-solution");
@@ -1147,7 +1145,7 @@ namespace Builder
             ShowOutputPage();
         }
 
-        private void txtCustomLicenseName_TextChanged(object sender, EventArgs e)
+        private void txtCustomLicenseFile_TextChanged(object sender, EventArgs e)
         {
             UpdateControls();
         }
@@ -1238,7 +1236,7 @@ namespace Builder
         private Label lblCustomLicenseOptional;
         private Label lblCustomLicense;
         private TextBox txtCustomLicenseFile;
-        private Button button1;
+        private Button bttnExploreBuildOutput;
         private ToolStripSeparator toolStripMenuItem3;
         private ToolStripMenuItem mnuDebugCrash;
 
@@ -1337,7 +1335,7 @@ namespace Builder
             this.label10 = new Label();
             this.ofnLicense = new OpenFileDialog();
             this.bttnShowOutput = new Button();
-            this.button1 = new Button();
+            this.bttnExploreBuildOutput = new Button();
             this.toolStripMenuItem3 = new ToolStripSeparator();
             this.mnuDebugCrash = new ToolStripMenuItem();
             this.pnlSolutionSettings.SuspendLayout();
@@ -1624,7 +1622,7 @@ namespace Builder
             this.txtCustomLicenseFile.Name = "txtCustomLicenseFile";
             this.txtCustomLicenseFile.Size = new Size(330, 20);
             this.txtCustomLicenseFile.TabIndex = 7;
-            this.txtCustomLicenseFile.TextChanged += new EventHandler(this.txtCustomLicenseName_TextChanged);
+            this.txtCustomLicenseFile.TextChanged += new EventHandler(this.txtCustomLicenseFile_TextChanged);
             // 
             // clbCheckList
             // 
@@ -2134,16 +2132,16 @@ namespace Builder
             this.bttnShowOutput.UseVisualStyleBackColor = true;
             this.bttnShowOutput.Click += new EventHandler(this.bttnShowOutput_Click);
             // 
-            // button1
+            // bttnExploreBuildOutput
             // 
-            this.button1.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            this.button1.Location = new Point(399, 489);
-            this.button1.Name = "button1";
-            this.button1.Size = new Size(133, 23);
-            this.button1.TabIndex = 17;
-            this.button1.Text = "Explore Build Output";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new EventHandler(this.bttnOpenOutputFolder_Click);
+            this.bttnExploreBuildOutput.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            this.bttnExploreBuildOutput.Location = new Point(399, 489);
+            this.bttnExploreBuildOutput.Name = "bttnExploreBuildOutput";
+            this.bttnExploreBuildOutput.Size = new Size(133, 23);
+            this.bttnExploreBuildOutput.TabIndex = 17;
+            this.bttnExploreBuildOutput.Text = "Explore Build Output";
+            this.bttnExploreBuildOutput.UseVisualStyleBackColor = true;
+            this.bttnExploreBuildOutput.Click += new EventHandler(this.bttnOpenOutputFolder_Click);
             // 
             // toolStripMenuItem3
             // 
@@ -2179,7 +2177,7 @@ namespace Builder
             this.Controls.Add(this.txtLicenseExpires);
             this.Controls.Add(this.txtLicensePath);
             this.Controls.Add(this.lblLicenseFile);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.bttnExploreBuildOutput);
             this.Controls.Add(this.bttnBuildInstaller);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.Icon = ((Icon)(resources.GetObject("$this.Icon")));
